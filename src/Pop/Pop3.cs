@@ -55,9 +55,9 @@ namespace dalviLor.Mail.Pop
 		private bool _getMessageModeSync = true;
 		private bool _loginModeSync = true;
 		private bool _getHeaderModeSync = true;
-		//Static field for Asynchrouns Messaging
-		private static int _currentIndex=1;
-		private static int _currentMsgIndex=1;
+		//Paging cursors of GetMessagesHeader() and GetMessages()
+		private int _currentIndex=1;
+		private int _currentMsgIndex=1;
 
 		/// <summary>
 		/// Connect uses _endPoint first, then _ipAddress with _port, and only then Hostname.
@@ -565,6 +565,7 @@ namespace dalviLor.Mail.Pop
 			// GetStatistics returns the mailbox size in bytes. The message count is stored
 			// separately through SetTotalMessageCount, which is why _messages is read later.
 			_size=_pop.GetStatistics(-1);
+			messagesCache.Clear();
 			try
 			{
 				// The cache gets one entry per unique id. If the id list cannot be fetched, it
@@ -574,8 +575,6 @@ namespace dalviLor.Mail.Pop
 				{
 					Message m = new Message(true);
 					m.SetUniqueId((string)ids[i]);
-					// Entries are appended, never cleared, so calling Login a second time on the
-					// same instance adds to the entries already there.
 					messagesCache.Add(m);
 				}
 			}
@@ -691,6 +690,7 @@ namespace dalviLor.Mail.Pop
 			finally
 			{
 				_server.Close();
+				_isConnected = false;
 			}
 		}		
 		
@@ -701,12 +701,10 @@ namespace dalviLor.Mail.Pop
 		public MessageCollection GetMessagesHeader()
 		{
 			int endIndex;
-			// Computes the end of the next header page from the shared cursor. For example, with
-			// 1000 messages, cursor 1 and a page size of 300, endIndex is 699.
-			endIndex=_messages-_currentIndex-_maxHeaderRetrievalCount;
-			// When the remaining count is smaller than a page, so the result is below -1, the page
-			// is widened to run up to the last message instead.
-			endIndex = endIndex < -1?_messages:endIndex;
+			// The next header page runs from the cursor over MaximumMessagesToFetch labels,
+			// stopping at the last message.
+			endIndex=_currentIndex+_maxHeaderRetrievalCount-1;
+			endIndex = endIndex > _messages?_messages:endIndex;
 			MessageCollection msgList=GetMessagesHeader(_currentIndex,endIndex);
 			return msgList;
 		}
@@ -729,9 +727,8 @@ namespace dalviLor.Mail.Pop
 			for (int i=startIndex;i<=endIndex;i++)
 			{
 				msgList.Add(GetMessageHeader(i));
-				// The shared cursor ends on the last label fetched, not the one after it, so the
-				// next call fetches that label again.
-				_currentIndex=i;
+				// The cursor stands on the label after the last one fetched.
+				_currentIndex=i+1;
 			}
 			return msgList;
 		}
@@ -819,10 +816,10 @@ namespace dalviLor.Mail.Pop
         public MessageCollection GetMessages()
         {
 			int endIndex;
-			// Same paging rule as GetMessagesHeader, but with its own shared cursor for full
+			// Same paging rule as GetMessagesHeader, but with its own cursor for full
 			// messages.
-			endIndex=_messages-_currentMsgIndex-_maxHeaderRetrievalCount;
-			endIndex = endIndex < -1?_messages:endIndex;
+			endIndex=_currentMsgIndex+_maxHeaderRetrievalCount-1;
+			endIndex = endIndex > _messages?_messages:endIndex;
 			MessageCollection msgList=GetMessages(_currentMsgIndex,endIndex);
 			return msgList;
 
@@ -846,7 +843,7 @@ namespace dalviLor.Mail.Pop
 			for (int i=startIndex;i<=endIndex;i++)
 			{
 					msgList.Add(GetMessage(i));
-				_currentMsgIndex=i;
+				_currentMsgIndex=i+1;
 			}
 
 			return msgList;
@@ -946,9 +943,9 @@ namespace dalviLor.Mail.Pop
 			{
 				throw new System.InvalidOperationException("No new message.");
 			}
-			// The loop runs from 0 up to and including Count, so it passes Count+1 indexes to
-			// _pop.Delete. The cache entries are not marked as deleted.
-			for (int i = 0 ; i <= messagesCache.Count; i++)
+			// The loop passes the labels 1 to Count to _pop.Delete. The cache entries are not
+			// marked as deleted.
+			for (int i = 1 ; i <= messagesCache.Count; i++)
 			{
 				_pop.Delete(i);
 			}			
