@@ -74,6 +74,31 @@ namespace dalviLor.Mail.Tests
 		}
 
 		[Fact]
+		public void EndCallsThrowWhatTheServerRefused()
+		{
+			_dovecot.Fill(Dovecot.Mails(1));
+			Pop3 pop3 = _dovecot.Connect();
+			pop3.Mailbox = "test";
+			pop3.Password = "wrong";
+			IAsyncResult ar = pop3.BeginLogin(null, null);
+			ar.AsyncWaitHandle.WaitOne();
+			Assert.Throws<InvalidOperationException>(delegate { pop3.EndLogin(ar); });
+			pop3.CloseConnection();
+
+			// message 1 is deleted already
+			pop3 = _dovecot.Login();
+			pop3.Delete(1);
+			ar = pop3.BeginDelete(1, null, null);
+			ar.AsyncWaitHandle.WaitOne();
+			Assert.Throws<InvalidOperationException>(delegate { pop3.EndDelete(ar); });
+			ar = pop3.BeginGetMessageHeader(1, null, null);
+			ar.AsyncWaitHandle.WaitOne();
+			Assert.Throws<InvalidOperationException>(delegate { pop3.EndGetMessageHeader(ar); });
+			pop3.Undelete();
+			pop3.CloseConnection();
+		}
+
+		[Fact]
 		public void EndConnectBeforeTheEndCancelsTheCall()
 		{
 			// a server that never greets

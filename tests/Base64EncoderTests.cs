@@ -20,10 +20,10 @@ namespace dalviLor.Mail.Tests
 		}
 
 		[Fact]
-		public void DecodeOfTextThatIsNotBase64HandsTheInputBack()
+		public void DecodeOfTextThatIsNotBase64Throws()
 		{
 			byte[] data = Encoding.ASCII.GetBytes("abc");
-			Assert.Same(data, new Base64Encoder().Decode(data));
+			Assert.Throws<FormatException>(delegate { new Base64Encoder().Decode(data); });
 		}
 	}
 }

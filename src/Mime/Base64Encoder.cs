@@ -42,11 +42,10 @@ namespace dalviLor.Mail.Mime
 			}
 			catch(Exception ex)
 			{
-				// Malformed input is not thrown to the caller. The input bytes are returned
-				// unchanged instead, so callers cannot tell a failed decode from a successful one.
+				// Malformed input is reported and thrown on to the caller as a FormatException.
 				Console.WriteLine(ex.Message);
+				throw;
 			}
-			return data;
 		}
         
         public string EncodingName

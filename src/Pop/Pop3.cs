@@ -493,10 +493,11 @@ namespace dalviLor.Mail.Pop
 					_server.Connect();  
                 
 				// The server greeting must begin with "+OK". Otherwise the connection is treated
-				// as refused and ConnectionException is thrown.
+				// as refused, closed, and ConnectionException is thrown.
 				if (! IsOK())
 				{
 					_isConnected = false;
+					_server.Close();
 					throw new ConnectionException();
 				}
 				_isConnected = true;
@@ -633,7 +634,10 @@ namespace dalviLor.Mail.Pop
             AsynchronizerResult Sync = (AsynchronizerResult)ar;
             if (!ar.IsCompleted)
                 Sync.Cancel ();
-            Sync.SynchronizeInvoke.EndInvoke (ar);
+            // A background exception comes back as the result and is rethrown to the caller.
+            Object result = Sync.SynchronizeInvoke.EndInvoke (ar);
+            if (result != null && result.GetType().IsSubclassOf(typeof(Exception)))
+                throw (Exception) result;
 		}
 		
 		
@@ -806,7 +810,10 @@ namespace dalviLor.Mail.Pop
 			AsynchronizerResult Sync = (AsynchronizerResult)ar;
 			if (! ar.IsCompleted)
 				Sync.Cancel ();
-			return (Message)Sync.SynchronizeInvoke.EndInvoke (ar);
+			Object result= Sync.SynchronizeInvoke.EndInvoke (ar);
+			if (result != null && result.GetType().IsSubclassOf(typeof(Exception)))
+				throw (Exception) result;
+			return (Message)result;
 		}
 		
 		/// <summary>
@@ -995,7 +1002,9 @@ namespace dalviLor.Mail.Pop
             AsynchronizerResult Sync = (AsynchronizerResult)ar;
             if (! ar.IsCompleted)
                 Sync.Cancel ();
-            Sync.SynchronizeInvoke.EndInvoke (ar);
+            Object result = Sync.SynchronizeInvoke.EndInvoke (ar);
+            if (result != null && result.GetType().IsSubclassOf(typeof(Exception)))
+                throw (Exception) result;
         }
         
 		
@@ -1082,10 +1091,10 @@ namespace dalviLor.Mail.Pop
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
-		public new void Dispose()
+		protected override void Dispose(bool disposing)
 		{
 			// The socket is closed after the base component has been disposed.
-			base.Dispose();
+			base.Dispose(disposing);
 			_server.Close();
 			GC.SuppressFinalize(this);
 		}
