@@ -16,10 +16,7 @@ namespace dalviLor.Mail.Mime
 		//Encoding
 		public byte[] Encode(byte[] data)
 		{
-			StringBuilder encodedData = new StringBuilder();
-			string tmpEnc = Convert.ToBase64String(data);
-			
-			return Encoding.Default.GetBytes(tmpEnc);		
+			return Encoding.Default.GetBytes(Convert.ToBase64String(data));
 		}
 		
 		public byte[] Decode(byte[] data)
@@ -37,8 +34,7 @@ namespace dalviLor.Mail.Mime
 						encodedData.Append((char)(data[i]));
 				}
 				//finally decode the data
-				string encoded = encodedData.ToString();
-				return Convert.FromBase64String(encoded);
+				return Convert.FromBase64String(encodedData.ToString());
 			}
 			catch(Exception ex)
 			{
