@@ -584,7 +584,6 @@ namespace dalviLor.Mail.Pop
 				for (int j=0;j<MessageCount;j++)
 				{
                     Message m=new Message(true);
-                    string s= m.UniqueId;
 					messagesCache.Add(m);
 				}
 			}
@@ -704,13 +703,11 @@ namespace dalviLor.Mail.Pop
 		/// <returns>A collection of MimeMessage</returns>
 		public MessageCollection GetMessagesHeader()
 		{
-			int endIndex;
 			// The next header page runs from the cursor over MaximumMessagesToFetch labels,
 			// stopping at the last message.
-			endIndex=_currentIndex+_maxHeaderRetrievalCount-1;
+			int endIndex=_currentIndex+_maxHeaderRetrievalCount-1;
 			endIndex = endIndex > _messages?_messages:endIndex;
-			MessageCollection msgList=GetMessagesHeader(_currentIndex,endIndex);
-			return msgList;
+			return GetMessagesHeader(_currentIndex,endIndex);
 		}
 		
 		/// <summary>
@@ -754,8 +751,6 @@ namespace dalviLor.Mail.Pop
                 throw new System.ArgumentOutOfRangeException("MessageIndex", messageIndex, "MessageIndex should be between curent range of [0 - " + this._messages + "]");
             }
 			Message msg;
-            DateTime start=DateTime.Now;
-			long tick=start.Ticks;
 			
             //if RetrievingHeader Event is handled raise the Event.
             if (_getHeaderModeSync == true && RetrievingHeader != null)
@@ -769,8 +764,6 @@ namespace dalviLor.Mail.Pop
 				msg = messagesCache[messageIndex - 1];
 			else
 				msg= _pop.GetHeaders(messageIndex-1);
-			// The elapsed ticks are computed but not passed to HeaderRetrieved.
-			tick=DateTime.Now.Ticks-tick;
 			
 			//if HeaderRetrieved event is handled raise the event
 			if (_getHeaderModeSync == true && this.HeaderRetrieved != null)
@@ -822,13 +815,11 @@ namespace dalviLor.Mail.Pop
 		/// <returns>A collection of MimeMessage</returns>
         public MessageCollection GetMessages()
         {
-			int endIndex;
 			// Same paging rule as GetMessagesHeader, but with its own cursor for full
 			// messages.
-			endIndex=_currentMsgIndex+_maxHeaderRetrievalCount-1;
+			int endIndex=_currentMsgIndex+_maxHeaderRetrievalCount-1;
 			endIndex = endIndex > _messages?_messages:endIndex;
-			MessageCollection msgList=GetMessages(_currentMsgIndex,endIndex);
-			return msgList;
+			return GetMessages(_currentMsgIndex,endIndex);
 
 		}
 		
@@ -875,9 +866,7 @@ namespace dalviLor.Mail.Pop
 			// The cache entry is read before the download, so it supplies the Size reported in
 			// RetrievingMessage. The cache must have been filled by Login.
 			Message msg = this.messagesCache[messageIndex - 1];
-            long tick;
-            DateTime start=DateTime.Now;
-			tick=start.Ticks;
+            long tick=DateTime.Now.Ticks;
 
             //if RetrievingMessage event is handled raise the event
             if (_getMessageModeSync == true && RetrievingMessage != null)
@@ -1079,12 +1068,11 @@ namespace dalviLor.Mail.Pop
 				return null;
 			StringCollection cap = new StringCollection();
 			
-			string tmp = ServerResponse;
 			// The response is split on LF. Entry 0 is the status line. The last two entries are
 			// taken to be the terminating "." line and the empty text after the final LF.
-			string[] tmpArr = tmp.Split(new char[]{'\n'});
-			for (int i=1;i < tmpArr.Length -2; i++)
-				cap.Add(tmpArr[i].Substring(0,tmpArr[i].Length -1));				
+			string[] lines = ServerResponse.Split(new char[]{'\n'});
+			for (int i=1;i < lines.Length -2; i++)
+				cap.Add(lines[i].Substring(0,lines[i].Length -1));				
 			
 			return cap;
 		}
@@ -1374,7 +1362,7 @@ namespace dalviLor.Mail.Pop
 				// For example, 300 bytes received out of 1200 gives 25. The result is capped at
 				// 100 because the byte count can exceed the expected size. SizeToDownload must not
 				// be zero.
-				int result = (int)(((double)this.DownloadedSize / (double)this.SizeToDownload) * 100);
+				int result = (int)((double)this.DownloadedSize / this.SizeToDownload * 100);
 				if (result>100)
 					result =100;
 				return result;
