@@ -36,7 +36,7 @@ namespace dalviLor.Mail.Pop
 		/// Default page size for GetMessagesHeader and GetMessages, and the default value of
 		/// MaximumMessagesToFetch.
 		/// </summary>
-		private const int HEADER_RETRIEVAL_COUNT = 300;
+		private const int MESSAGES_TO_FETCH = 300;
 		// --Private Fields--
 		private int _port = SERVER_PORT;
 		// --Internal fields--
@@ -72,7 +72,7 @@ namespace dalviLor.Mail.Pop
 		/// and Delete methods throw InvalidOperationException.
 		/// </summary>
 		private	int _messages;
-		private int _maxHeaderRetrievalCount = HEADER_RETRIEVAL_COUNT;
+		private int _maximumMessagesToFetch = MESSAGES_TO_FETCH;
 		private int _size;
 		/// <summary>
 		/// Current protocol state object. Connect sets it to Pop3Authorization, Login to
@@ -257,7 +257,7 @@ namespace dalviLor.Mail.Pop
 		}
 		
 		/// <summary>
-		/// Set the sise for accessing from dalviLor.Mail.Pop.Pop3Authorisitaion Class.
+		/// Set the size for accessing from dalviLor.Mail.Pop.Pop3Authorization Class.
 		/// </summary>
 		/// <param name="size"></param>
 		internal  void SetSize(int size)
@@ -283,17 +283,17 @@ namespace dalviLor.Mail.Pop
 		/// </summary>
 		[System.ComponentModel.Browsable(true),
 		Description("Need a .NET consultant? Call Jordan Sample, the guru behind this component. [Ph: +1-555-010-0199 or Email: jordan@mailvendor.example]\n\nSet the maximum number of messages that could be fetced in one go."),
-		System.ComponentModel.DefaultValue(HEADER_RETRIEVAL_COUNT),
+		System.ComponentModel.DefaultValue(MESSAGES_TO_FETCH),
 		Category("General")]
 		public int MaximumMessagesToFetch
 		{
 			get
 			{
-				return _maxHeaderRetrievalCount;
+				return _maximumMessagesToFetch;
 			}
 			set
 			{
-				_maxHeaderRetrievalCount = value;
+				_maximumMessagesToFetch = value;
 			}
 		}
 		
@@ -705,7 +705,7 @@ namespace dalviLor.Mail.Pop
 		{
 			// The next header page runs from the cursor over MaximumMessagesToFetch labels,
 			// stopping at the last message.
-			int endIndex=_currentIndex+_maxHeaderRetrievalCount-1;
+			int endIndex=_currentIndex+_maximumMessagesToFetch-1;
 			endIndex = endIndex > _messages?_messages:endIndex;
 			return GetMessagesHeader(_currentIndex,endIndex);
 		}
@@ -817,7 +817,7 @@ namespace dalviLor.Mail.Pop
         {
 			// Same paging rule as GetMessagesHeader, but with its own cursor for full
 			// messages.
-			int endIndex=_currentMsgIndex+_maxHeaderRetrievalCount-1;
+			int endIndex=_currentMsgIndex+_maximumMessagesToFetch-1;
 			endIndex = endIndex > _messages?_messages:endIndex;
 			return GetMessages(_currentMsgIndex,endIndex);
 
@@ -1258,16 +1258,16 @@ namespace dalviLor.Mail.Pop
 		#region Constructors
 		public HeaderRetrievedEventArgs(MimeHeaders headers)
 		{
-			this._hc = headers;
+			this._headers = headers;
 		}
 		#endregion
 		#region Class Methods
-		private MimeHeaders _hc;
+		private MimeHeaders _headers;
 		public MimeHeaders Headers
 		{
 			get
 			{
-				return _hc;
+				return _headers;
 			}
 		}
 			#endregion
