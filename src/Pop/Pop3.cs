@@ -449,23 +449,22 @@ namespace dalviLor.Mail.Pop
 				if (_pop != null)
 				{
 					pop3StateName = _pop.GetType().Name;
+				}
+				if (pop3StateName != null)
+				{
+					switch (pop3StateName)
+					{
+						case "Pop3Authorization":
+							stat = Pop3State.Authorization;
+							break;
+						case "Pop3Transaction":
+							stat = Pop3State.Transaction;
+							break;
+						case "Pop3Update":
+							stat = Pop3State.Update;
+							break;
 					}
-					if (pop3StateName != null)
-						{
-							
-								switch (pop3StateName)
-								{
-									case "Pop3Authorization":
-										stat = Pop3State.Authorization;
-										break;
-									case "Pop3Transaction":
-										stat = Pop3State.Transaction;
-										break;
-									case "Pop3Update":
-										stat = Pop3State.Update;
-										break;
-								}
-						}
+				}
 				return stat;
 			}
 		}
@@ -840,7 +839,7 @@ namespace dalviLor.Mail.Pop
 			
 			for (int i=startIndex;i<=endIndex;i++)
 			{
-					msgList.Add(GetMessage(i));
+				msgList.Add(GetMessage(i));
 				_currentMsgIndex=i+1;
 			}
 
